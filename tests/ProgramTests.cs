@@ -81,16 +81,18 @@ namespace SolverDummy.Tests
             Assert.Equal(0, exitCode);
             string Value(int index, string name)
             {
-                Assert.StartsWith($"queue-e::log|{name}: ", lines[index]);
-                return lines[index].Substring($"queue-e::log|{name}: ".Length);
+                var prefix = $"queue-e::log|{name}: ";
+                Assert.StartsWith(prefix, lines[index]);
+                return lines[index].Substring(prefix.Length);
             }
             var weights = Value(0, "Randoms").Split(", ").Select(int.Parse).ToArray();
             Assert.Equal(2, weights.Length);
             Assert.All(weights, w => Assert.InRange(w, 2, 9));
-            Assert.Equal(weights.Sum().ToString(), Value(1, "Sum"));
+            var sum = weights.Sum();
+            Assert.Equal(sum.ToString(), Value(1, "Sum"));
             Assert.Equal("3", Value(2, "Seconds"));
             var shares = Value(3, "Randoms").Split(", ").Select(int.Parse).ToArray();
-            Assert.Equal(weights.Select(w => (int)Math.Round(3.0 * w / weights.Sum())), shares);
+            Assert.Equal(weights.Select(w => (int)Math.Round(3.0 * w / sum)), shares);
 
             var expected = new[] { "queue-e::update|[1/2] Step 1..." }
                 .Concat(Enumerable.Range(1, shares[0]).Select(n => $"queue-e::log|Running for {n} second(s)"))
