@@ -12,10 +12,10 @@ namespace SolverDummy
             int seconds = 30;
             // With no arguments the mode stays ERROR, so stage 3 throws. Any other first argument,
             // in any letter case because of ToUpper, runs to the end.
-            string j = "ERROR";
+            string mode = "ERROR";
             if (args.Length > 0)
             {
-                j = args[0].ToString().ToUpper();
+                mode = args[0].ToUpper();
             }
             if (args.Length > 1)
             {
@@ -53,7 +53,7 @@ namespace SolverDummy
                 for (int i = 0; i < seconds_b*2; i++)
                 {
                     Thread.Sleep(1000);
-                    if (j == "ERROR")
+                    if (mode == "ERROR")
                     {
                         // This fires after the first one-second sleep of stage 3, leaving the
                         // exception unhandled.
