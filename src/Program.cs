@@ -25,13 +25,13 @@ namespace SolverDummy
             if (args.Length <= 2)
             {
                 Console.WriteLine("queue-e::debug|Starting dummy solver...");
-                // Stages 1, 2 and 4 run seconds_b one-second ticks each and stage 3 runs twice
-                // that, so the total is 5 × seconds_b, never less than seconds. For example, 30
+                // Stages 1, 2 and 4 run stageSeconds one-second ticks each and stage 3 runs twice
+                // that, so the total is 5 × stageSeconds, never less than seconds. For example, 30
                 // gives 6 and 12 ticks (30 s), while 7 gives 2 and 4 ticks (10 s).
-                double seconds_b = Math.Ceiling(seconds / 5.0);
+                double stageSeconds = Math.Ceiling(seconds / 5.0);
                 int count_k = 1;
                 Console.WriteLine("queue-e::update|[1/4]Reading input...");
-                for (int i = 0; i < seconds_b; i++)
+                for (int i = 0; i < stageSeconds; i++)
                 {
                     Thread.Sleep(1000);
                     Console.WriteLine($"queue-e::log|Running for {count_k} second(s)");
@@ -41,7 +41,7 @@ namespace SolverDummy
                 Console.WriteLine("Lorem ipsum between steps");
                 Console.WriteLine("queue-e::update|[2/4]Parsing input...");
 
-                for (int i = 0; i < seconds_b; i++)
+                for (int i = 0; i < stageSeconds; i++)
                 {
                     Thread.Sleep(1000);
                     Console.WriteLine($"queue-e::log|Running for {count_k} second(s)");
@@ -50,7 +50,7 @@ namespace SolverDummy
                 Console.WriteLine("Lorem ipsum between steps");
                 Console.WriteLine("queue-e::error|Input doesn't contain any definition for Client");
                 Console.WriteLine("queue-e::update|[3/4]Optimizing...");
-                for (int i = 0; i < seconds_b*2; i++)
+                for (int i = 0; i < stageSeconds*2; i++)
                 {
                     Thread.Sleep(1000);
                     if (mode == "ERROR")
@@ -65,7 +65,7 @@ namespace SolverDummy
                 Console.WriteLine("queue-e::warn|Optimized with 0.52 gap");
                 Console.WriteLine("Lorem ipsum between steps");
                 Console.WriteLine("queue-e::update|[4/4]Writing output...");
-                for (int i = 0; i < seconds_b; i++)
+                for (int i = 0; i < stageSeconds; i++)
                 {
                     Thread.Sleep(1000);
                     Console.WriteLine($"queue-e::log|Running for {count_k} second(s)");
