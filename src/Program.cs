@@ -94,7 +94,7 @@ namespace SolverDummy
                 // Each step gets its share of seconds. For example, randoms 2, 3, 5 (sum 10) with
                 // 30 seconds give 6, 9, 15. Because of rounding, the total can differ from
                 // seconds.
-                randoms = randoms.Select(o => Convert.ToInt32(Math.Round((((double)o) / sum) * (((double)seconds))))).ToList();
+                randoms = randoms.Select(weight => Convert.ToInt32(Math.Round((double)weight / sum * seconds))).ToList();
                 Console.WriteLine($"queue-e::log|Sum: {sum}");
                 Console.WriteLine($"queue-e::log|Seconds: {seconds}");
                 Console.WriteLine($"queue-e::log|Randoms: {string.Join(", ", randoms)}");
